@@ -1,0 +1,4 @@
+using System;
+using Mirinex;
+
+Console.WriteLine(Diags.RenderAll());
