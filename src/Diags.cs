@@ -169,7 +169,7 @@ public class Diags
 
         try
         {
-            Process p = Process.GetCurrentProcess();
+            using Process p = Process.GetCurrentProcess();
             list.Add($@"HW Processor Count:{Environment.ProcessorCount}");
             // MaxWorkingSet is pointer-sized, so it is cast to long for Format.
             list.Add($@"Process MaxWorkingSet:{PrettySize.Format((long)p.MaxWorkingSet, default(UnitBase), default(UnitStyle))}");
