@@ -171,8 +171,8 @@ public class Diags
         {
             using Process p = Process.GetCurrentProcess();
             list.Add($@"HW Processor Count:{Environment.ProcessorCount}");
-            // MaxWorkingSet is pointer-sized, so it is cast to long for Format.
-            list.Add($@"Process MaxWorkingSet:{PrettySize.Format((long)p.MaxWorkingSet, default(UnitBase), default(UnitStyle))}");
+            // MaxWorkingSet is pointer-sized and widens to long for Format.
+            list.Add($@"Process MaxWorkingSet:{PrettySize.Format(p.MaxWorkingSet, default(UnitBase), default(UnitStyle))}");
             list.Add($@"Process NonpagedSystemMemorySize64:{PrettySize.Format(p.NonpagedSystemMemorySize64, default(UnitBase), default(UnitStyle))}");
             list.Add($@"Process PagedMemorySize64:{PrettySize.Format(p.PagedMemorySize64, default(UnitBase), default(UnitStyle))}");
             list.Add($@"Process PagedSystemMemorySize64:{PrettySize.Format(p.PagedSystemMemorySize64, default(UnitBase), default(UnitStyle))}");
