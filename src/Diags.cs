@@ -70,7 +70,7 @@ public class Diags
         }
         catch (Exception e)
         {
-            list.Add($@"GC Info Error:{e.ToString()}");
+            list.Add($@"GC Info Error:{e}");
         }
 
         return list;
@@ -88,7 +88,7 @@ public class Diags
             // be empty if no collection of that kind has happened yet.
             var info = GC.GetGCMemoryInfo(kind);
 
-            list.Add($@"GC {kind.ToString()} info:" );
+            list.Add($@"GC {kind} info:" );
             list.Add($@"GC Finalization Pending Count:{info.FinalizationPendingCount}");
             list.Add($@"GC Heap Size Bytes:{PrettySize.Format(info.HeapSizeBytes, default(UnitBase), default(UnitStyle))}");
             list.Add($@"GC High Memory Threshold:{PrettySize.Format(info.HighMemoryLoadThresholdBytes, default(UnitBase), default(UnitStyle))}");
@@ -103,7 +103,7 @@ public class Diags
         {
             // The kind is included so that an error line shows which of the three collection kinds
             // failed.
-            list.Add($@"GC {kind} Info Error:{e.ToString()}");
+            list.Add($@"GC {kind} Info Error:{e}");
         }
 
         return list;
@@ -126,7 +126,7 @@ public class Diags
         }
         catch (Exception e)
         {
-            list.Add($@"OS Info Error:{e.ToString()}");
+            list.Add($@"OS Info Error:{e}");
         }
         return list;
     }
@@ -157,7 +157,7 @@ public class Diags
         }
         catch (Exception e)
         {
-            list.Add($@"Drives Info Error:{e.ToString()}");
+            list.Add($@"Drives Info Error:{e}");
         }
         
         return list;
@@ -196,7 +196,7 @@ public class Diags
         }
         catch (Exception e)
         {
-            list.Add($@"Process Info Error:{e.ToString()}");
+            list.Add($@"Process Info Error:{e}");
         }
 
         return list;
